@@ -261,7 +261,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             {
                 throw new Exception("Problem locating this meta data file. " + filename);
             }
-            return directory + filename;
+            return Path.Combine(directory, filename);
         }
 
         /// <summary>
