@@ -91,6 +91,8 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
         public void setHeaderData(MetaDataUtil metaDataUtil) {
 
+            this.headerData.metaData = metaDataUtil.getHeader();
+
             foreach (KeyValuePair<String, List<ItemGroupData>> entry in this.itemGroupDataMap) {
             
                 foreach (ItemGroupData itemGroupData in entry.Value) {

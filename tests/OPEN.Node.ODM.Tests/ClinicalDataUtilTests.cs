@@ -1,36 +1,186 @@
 using System.Collections.Generic;
+using System.Linq;
 using com.Jalvato.ZALVAFEN.zdk.app;
 using com.Jalvato.ZALVAFEN.OPEN.Node.ODM;
 using Xunit;
 
-namespace OPEN.Node.ODM.Tests
+namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
 {
     public class ClinicalDataUtilTests
     {
+        private readonly ClinicalDataUtil clinicalDataUtil = Sample.loadClinicalData();
+
+        private static List<string> values(List<ItemData> itemDataList)
+        {
+            return itemDataList.Select(itemData => itemData.itemGroupData.oid + "#" + itemData.itemGroupRepeatKey + "=" + itemData.value).ToList();
+        }
+
         // J6
         [Fact]
-        public void loadClinicalDataReadsTheMessageAndItsMetaData()
+        public void loadClinicalDataReadsTheMessageAndJoinsItToTheODM()
         {
-            ClinicalDataUtil clinicalDataUtil = Sample.loadClinicalData();
-
             Assert.Equal("OPEN.E1234.000123", clinicalDataUtil.getODM().fileOid);
             Assert.Equal("Registration", clinicalDataUtil.getODM().openMessageType);
             Assert.Equal("STUDY.E1234", clinicalDataUtil.getMetaDataUtil().getStudy().oid);
             Assert.Equal(Sample.message(), clinicalDataUtil.getClinicalDataXml());
-            Assert.Equal(2, clinicalDataUtil.userMap.Count);
             Assert.Equal("LOC.ZALVAFEN", clinicalDataUtil.auditRecord[0].location.oid);
             Assert.Equal(2, clinicalDataUtil.itemDataMap["ID.2192199"].Count);
             Assert.Equal(new List<string> { "793" }, clinicalDataUtil.getDemographyNameToIdMap()[ZAppBlock.PT_DOB]);
+
+            ODM odm = clinicalDataUtil.getODM();
+            Assert.Same(clinicalDataUtil.userMap, odm.userMap);
+            Assert.Equal(new[] { "USER.10001", "USER.20002" }, odm.userMap.Keys);
+            Assert.Equal(new[] { "LOC.MN001", "LOC.ZALVAFEN" }, odm.locationMap.Keys);
+            Assert.Equal("123456", odm.clinicalDataMap["STUDY.E1234"].subjectDataMap["123456"].subjectKey);
         }
 
         [Fact]
         public void loadClinicalDataWithoutItsMetaDataFileFailsWithAMessage()
         {
-            ClinicalDataUtil clinicalDataUtil = new ClinicalDataUtil(new ZLogger());
+            ClinicalDataUtil absent = new ClinicalDataUtil(new ZLogger());
             string errorMsg = "";
 
-            Assert.False(clinicalDataUtil.loadClinicalData(Sample.message().Replace(Sample.MetaDataFileName, "E9999_ODM_20260801_meta.xml"), ref errorMsg));
+            Assert.False(absent.loadClinicalData(Sample.message().Replace(Sample.MetaDataFileName, "E9999_ODM_20260801_meta.xml"), ref errorMsg));
             Assert.Contains("Metadata file (E9999_ODM_20260801_meta.xml) not found", errorMsg);
+        }
+
+        // J7
+        [Fact]
+        public void theClinicalDataTreeIsWalkedFromEachLevel()
+        {
+            SubjectData subjectData = clinicalDataUtil.getClinicalData().subjectDataMap["123456"];
+            Assert.Equal("LOC.MN001", subjectData.site.oid);
+            Assert.Equal("USER.20002", subjectData.investigator.oid);
+            Assert.Equal("USER.10001", subjectData.auditRecord.person.oid);
+            Assert.Equal("STUDY.E1234", clinicalDataUtil.getClinicalData("STUDY.E1234").studyOid);
+            Assert.Equal("123456", clinicalDataUtil.getSubjectData("123456").subjectKey);
+            Assert.Same(clinicalDataUtil.getMetaDataUtil().getStudyEvent("SE.REGISTRATION"), clinicalDataUtil.getStudyEventData("SE.REGISTRATION").metaData);
+
+            FormData formData = clinicalDataUtil.getFormData("F.3001234.1");
+            Assert.Equal("Insert", formData.transactionType);
+            Assert.Equal(2, formData.itemGroupDataMap["IG.Standard_Race"].Count);
+            Assert.Equal("F.3001234.1", clinicalDataUtil.getFormData().oid);
+            Assert.Equal(new List<string> { "IG.Standard_Race#1=White", "IG.Standard_Race#2=Asian" }, values(clinicalDataUtil.getItemData("ID.2192199")));
+            Assert.Equal(new[] { "1", "2" }, clinicalDataUtil.getItemGroupData("IG.Standard_Race").Select(itemGroupData => itemGroupData.itemGroupRepeatKey));
+            ItemData gender = clinicalDataUtil.getItemDataList()["ID.2200604"][0];
+            Assert.Equal("F", gender.value);
+            Assert.Equal("GENDER", gender.item.name);
+            Assert.Equal("123456", gender.subjectKey);
+            Assert.Equal("Standard_Demographics", gender.itemGroup.name);
+
+            string odm = clinicalDataUtil.getODM().ToString();
+            Assert.Contains("userMap = User", odm);
+            Assert.Contains("locationMap = Location", odm);
+            Assert.Contains("clinicalDataMap = clinicalData", odm);
+            Assert.Contains("subjectKey  = 123456", subjectData.ToString());
+            Assert.Contains("value = Asian", clinicalDataUtil.getItemGroupData("IG.Standard_Race")[1].ToString());
+            Assert.Contains("overrideApprovalList", formData.ToString());
+        }
+
+        // J8
+        [Fact]
+        public void itemDataIsFoundByGroupItemAndRepeatKey()
+        {
+            Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataByIGNameOID("Header", "ID.793")));
+            Assert.Equal(new List<string> { "IG.Standard_Race#2=Asian" }, values(clinicalDataUtil.getItemDataByIGNameOIDRepeat("Standard_Race", "ID.2192199", "2")));
+            Assert.Equal(new List<string> { "IG.Standard_Race#1=White" }, values(clinicalDataUtil.getItemDataByIGNameINameRepeat("Standard_Race", "RACE", "1")));
+            Assert.Equal(2, clinicalDataUtil.getItemDataByIName("PATIENT_SSN").Count);
+            Assert.Equal(new List<string> { "IG.Header#1=999-99-9999", "IG.Standard_Patient_Identifier#1=999-99-9999" }, values(clinicalDataUtil.getItemDataByQName("PATIENT_SSN")));
+            Assert.Equal(new List<string> { "IG.Standard_Race#1=White", "IG.Standard_Race#2=Asian" }, values(clinicalDataUtil.getItemDataByMNameQName("Standard_Race", "RACE")));
+            Assert.Equal(new List<string> { "IG.Standard_Race#2=Asian" }, values(clinicalDataUtil.getItemDataByMNameQNameRepeat("Standard_Race", "RACE", 2)));
+            Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataByMNameQIdRepeat("Header", "ID.793", -1)));
+            Assert.Equal(new List<string> { "IG.Standard_Race#2=Asian" }, values(clinicalDataUtil.getItemDataByMNameQIdRepeat("Standard_Race", "ID.2192199", 2)));
+            Assert.Equal(2, clinicalDataUtil.getItemDataMaxRepeat("Standard_Race", "ID.2192199"));
+            Assert.Equal(new List<string> { "IG.Standard_Demographics#1=20080215" }, values(clinicalDataUtil.getItemDataListByItemItemGroupStudy("ID.793", "IG.Standard_Demographics", "E1234")));
+        }
+
+        [Fact]
+        public void lookUpsByGroupLeaveTheLoadedItemDataInPlace()
+        {
+            clinicalDataUtil.getItemDataMaxRepeat("Standard_Race", "ID.2192199");
+            clinicalDataUtil.getItemDataByMNameQName("Standard_Race", "RACE");
+
+            Assert.Equal(2, clinicalDataUtil.getItemDataByMNameQIdRepeat(null, "ID.793", -1).Count);
+            Assert.Equal(new[] { "White", "Asian" }, clinicalDataUtil.getStandardDemographyObject().raceArray);
+            Assert.Single(clinicalDataUtil.getItemDataListByOverrideCode("AGE01", "F.3001234.1"));
+        }
+
+        // J9
+        [Fact]
+        public void headerDataComesFromTheHeaderItemsAndTheTreatingInvestigator()
+        {
+            HeaderData headerData = clinicalDataUtil.getHeaderData();
+
+            Assert.Equal("JQD", headerData.initial);
+            Assert.Equal("20080215", headerData.DOB);
+            Assert.Equal("999-99-9999", headerData.SSN);
+            Assert.Equal("John Smith", headerData.treatingPhysician);
+            Assert.Equal("Lakeside Cancer Center", headerData.treatingSite);
+            Assert.Equal("PATIENT_INITIALS", headerData.metaData.initialItem.name);
+            Assert.Contains("name = PATIENT_DOB", headerData.ToString());
+        }
+
+        // J10
+        [Fact]
+        public void standardDemographyIsReadThroughThePublicIdMapping()
+        {
+            Demography demography = clinicalDataUtil.getStandardDemographyObject();
+
+            Assert.Equal("D", demography.lastInitial);
+            Assert.Equal("J", demography.firstInitial);
+            Assert.Equal("Q", demography.middleInitial);
+            Assert.Equal("999-99-9999", demography.patientSsn);
+            Assert.Equal("H-4711", demography.patientHospitalNbr);
+            Assert.Equal("Not Hispanic or Latino", demography.ethnicity);
+            Assert.Equal("F", demography.gender);
+            Assert.Equal(new System.DateTime(2008, 2, 15), demography.patientDateOfBirth);
+            Assert.Equal("USA", demography.countryOfResidence);
+            Assert.Equal("55901", demography.zipCode);
+            Assert.Equal(new[] { "White", "Asian" }, demography.raceArray);
+            Assert.Equal(new[] { "Private Insurance" }, demography.methodOfPaymentArray);
+            Assert.Equal(12, clinicalDataUtil.getDemographyNameToIdMap().Count);
+        }
+
+        // J11
+        [Fact]
+        public void usersAndLocationsAreFoundByOidCtepIdAndType()
+        {
+            User registrar = clinicalDataUtil.getUser("USER.10001");
+            Assert.Equal("Site Registrar,Research Nurse", registrar.openUserType_CSL);
+            Assert.Equal("10001", registrar.getCtepId());
+            Assert.Equal("Lakeside", registrar.city);
+            Assert.Same(clinicalDataUtil.getLocation("LOC.MN001"), registrar.location);
+            Assert.Same(registrar, clinicalDataUtil.getUserByCtepId("10001"));
+            Assert.Equal(new[] { "USER.20002" }, clinicalDataUtil.getUsersByOpenUserType("treating investigator").Select(user => user.oid));
+            Assert.Equal(new[] { "USER.10001" }, clinicalDataUtil.getSiteRegistrars().Select(user => user.oid));
+            Assert.Equal(new List<string> { "Site Registrar", "Research Nurse", "Treating Investigator" }, clinicalDataUtil.getAvailableOpenUserTypes());
+            Assert.Equal("MN001", clinicalDataUtil.locationMap["LOC.MN001"].getCtepId());
+            Assert.Equal("Registering Site", clinicalDataUtil.getLocation("LOC.MN001").OPENLocationType);
+        }
+
+        // J13
+        [Fact]
+        public void theMessageNamesItsProtocolSubjectAndMetaDataFile()
+        {
+            Assert.Equal("E1234", clinicalDataUtil.getProtocol());
+            Assert.Equal("123456", clinicalDataUtil.getTrackingNumber());
+            Assert.Equal(Sample.path(Sample.MetaDataFileName), clinicalDataUtil.getMetaDataFileName());
+            Assert.Equal("v." + Sample.MetaDataFileName, clinicalDataUtil.getMetaDataVersionOid());
+            Assert.Equal("20260801", clinicalDataUtil.getMetaDataOpenVersionDateString());
+        }
+
+        // J14
+        [Fact]
+        public void overrideApprovalsLeadToTheirItemData()
+        {
+            OverrideApproval approval = Assert.Single(clinicalDataUtil.getOverrideApprovalList("F.3001234.1"));
+            Assert.Equal("Approved", approval.overrideStatus);
+            Assert.Equal(new System.DateTime(2026, 8, 2, 13, 0, 0), approval.statusDate);
+            Assert.Equal("123456", approval.subjectData.subjectKey);
+            Assert.Equal("ID.793", approval.overrideItems[0].itemOID);
+
+            Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataListByOverrideFailureMessage("Patient must be at least 18 years old", "F.3001234.1")));
+            Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataListByOverrideCode("AGE01", "F.3001234.1")));
         }
     }
 }

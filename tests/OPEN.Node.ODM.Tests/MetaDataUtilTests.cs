@@ -3,7 +3,7 @@ using com.Jalvato.ZALVAFEN.zdk.app;
 using com.Jalvato.ZALVAFEN.OPEN.Node.ODM;
 using Xunit;
 
-namespace OPEN.Node.ODM.Tests
+namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
 {
     public class MetaDataUtilTests
     {

@@ -4,7 +4,7 @@ using com.Jalvato.ZALVAFEN.zdk.app;
 using com.Jalvato.ZALVAFEN.OPEN.Node.ODM;
 using Xunit;
 
-namespace OPEN.Node.ODM.Tests
+namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
 {
     /// <summary>
     /// The sample of examples/ReadClinicalData, copied beside the test assembly, loaded as a caller would.

@@ -336,6 +336,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 					tmpUser.ctepId		= userIter.Current.GetAttribute("CtepId", String.Empty);
 
 					tmpUser.openUserTypeList = new List<string>();
+					tmpUser.openUserTypeList.Add(otherUserType);
 
 					tmpUser.email		= GetExtendedValue(xpathProps, navigator, "Email");
 					tmpUser.firstName	= GetExtendedValue(xpathProps, navigator, "FirstName");

@@ -71,6 +71,10 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             foreach (Item item in itemList)
             {
+                if (!item.itemGroup.name.Trim().Equals(itemGroupName))
+                {
+                    continue;
+                }
                 dataList.AddRange(getItemDataByIGNameIName(itemGroupName, item.name));
             }
 
@@ -368,8 +372,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             _odm = new ODM();
             _odm.getValue(this, validODM, null, null, null);
-            _odm.userMap = _users;
-            _odm.locationMap = _locations;
 
             ClinicalData clinicalData = new ClinicalData();
             User user = new User();
@@ -379,8 +381,11 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             _locations = (Dictionary<string, Location>)location.getValue(this, validODM, null, _odm, null);
             _users = (Dictionary<string, User>)user.getValue(this, validODM, null, _odm, null);
+            _odm.userMap = _users;
+            _odm.locationMap = _locations;
             _auditRecord = (List<AuditRecord>)auditRecord.getValue(this, validODM, null, _odm, null);
             clinicalData.getValue(this, validODM, null, null, null);
+            _odm.clinicalDataMap[clinicalData.studyOid] = clinicalData;
 
             itemDataMap = (Dictionary<string, List<ItemData>>)itemData.getValue(this, validODM, null, null, null);
             zLogger.logMessage("Clinical data loaded successfully");
@@ -798,6 +803,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             for (i = 0; i < itmDataList.Count; ++i)
             {
                 ItemData item = itmDataList[i];
+                groupNameMatch = false;
                 if (!ZString.StrIsEmpty(item.value))
                 {
                     if (modName != null)
@@ -1075,8 +1081,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             try
             {
-                List<ItemGroupData> igList = getItemGroupData("IG." + modName);
-                itemDataMap = igList[0].itemDataMap;
                 ICollection<string> keyCollection = itemDataMap.Keys;
 
                 foreach (String key in keyCollection)
@@ -1085,6 +1089,10 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                     for (int j = 0; j < itemDataList.Count; ++j)
                     {
                         ItemData item = itemDataList[j];
+                        if (!item.item.name.Trim().Equals(queName) || (modName != null && !item.itemGroupData.oid.Equals("IG." + modName)))
+                        {
+                            continue;
+                        }
                         if (itemGroupRepeatKey == -1)
                         {
                             itemList.Add(item);
@@ -1135,7 +1143,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 List<ItemGroupData> igList = getItemGroupData("IG." + modName);
                 for (int i = 0; i < igList.Count; ++i)
                 {
-                    itemDataMap = igList[i].itemDataMap;
+                    Dictionary<string, List<ItemData>> itemDataMap = igList[i].itemDataMap;
 
                     if (itemDataMap.ContainsKey(qid))
                     {
@@ -1254,7 +1262,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             string dataVersionOID = "";
             try
             {
-                dataVersionOID = ("v." + getMetaDataFileName());
+                dataVersionOID = ("v." + Path.GetFileName(getMetaDataFileName()));
             }
             catch (Exception e)
             {
@@ -1272,7 +1280,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             string[] tokens = null;
             try
             {
-                tokens = _metadataFileName.Split('_');
+                tokens = Path.GetFileName(_metadataFileName).Split('_');
             }
             catch (Exception e)
             {
