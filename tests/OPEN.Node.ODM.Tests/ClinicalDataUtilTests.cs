@@ -182,5 +182,85 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataListByOverrideFailureMessage("Patient must be at least 18 years old", "F.3001234.1")));
             Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataListByOverrideCode("AGE01", "F.3001234.1")));
         }
+
+        // J5
+        [Fact]
+        public void preRequisitesAreTheMandatoryItemsOfMandatoryItemGroups()
+        {
+            MetaDataUtil metaDataUtil = clinicalDataUtil.getMetaDataUtil();
+
+            Assert.Equal(new[] { "IG.Header", "IG.Ancillary_Consent" }, metaDataUtil.getPreRequisiteItemGroups().Select(itemGroup => itemGroup.oid));
+            Assert.Equal(new[] { "IG.Header" }, metaDataUtil.getPreRequisiteItemGroupsByStudy("e1234").Select(itemGroup => itemGroup.oid));
+            Assert.Equal(new[] { "Header/ID.2001039", "Header/ID.793", "Ancillary_Consent/ID.2001100" }, metaDataUtil.getPreRequisiteItems().Select(item => item.itemGroup.name + "/" + item.oid));
+            Assert.Equal(new[] { "ID.2001100" }, metaDataUtil.getPreRequisiteItemsByStudy("S5678").Select(item => item.oid));
+            Assert.Equal(new List<string> { "IG.Header#1=JQD", "IG.Header#1=20080215", "IG.Ancillary_Consent#1=Yes" }, values(clinicalDataUtil.getPreRequisiteItemDataList()));
+            Assert.Equal(new List<string> { "IG.Ancillary_Consent#1=Yes" }, values(clinicalDataUtil.getPreRequisiteItemDataListByStudy("S5678")));
+        }
+
+        // J12
+        [Fact]
+        public void theDataEntryPersonAndLocationComeFromTheAuditRecord()
+        {
+            Assert.Equal("Jane Registrar", clinicalDataUtil.getDataEntryPerson().fullName);
+            Assert.Equal("LOC.ZALVAFEN", clinicalDataUtil.getDataEntryLocation().oid);
+            Assert.True(clinicalDataUtil.isZALVAFENDataEntryPerson());
+        }
+
+        // J15
+        [Fact]
+        public void ancillaryRegistrationsMarkedDoNotProcessAreLeftOut()
+        {
+            OpenRegistration[] ancillaries = new OpenRegistration[]
+            {
+                new OpenRegistration { protocolNbr = "S5678", action = "Create" },
+                null,
+                new OpenRegistration { protocolNbr = "S9012", action = "Do Not Process" },
+            };
+
+            Assert.Equal("Do Not Process", clinicalDataUtil.getActionByAncillaryStudy(ancillaries, "S9012"));
+            Assert.Equal("", clinicalDataUtil.getActionByAncillaryStudy(ancillaries, "s9012"));
+            Assert.Equal(new List<string> { "S5678" }, clinicalDataUtil.getAncillaryStudiesToProcess(ancillaries));
+            Assert.Equal(new List<string> { "S5678", "S9012" }, clinicalDataUtil.getAncillaryStudies(ancillaries));
+            Assert.Null(clinicalDataUtil.getAncillaryStudies(new OpenRegistration[0]));
+        }
+
+        // J16
+        [Fact]
+        public void theRequestXmlCarriesTheClinicalDataMessageUnescaped()
+        {
+            OdmData odmData = new OdmData { openClinicalData = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ODM FileOID=\"F1\"/>" };
+
+            string requestXml = clinicalDataUtil.getRequestXml(new OpenRequest(), new OpenRegistration { protocolNbr = "E1234", action = "Create" }, odmData);
+
+            Assert.StartsWith("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", requestXml);
+            Assert.Contains("<protocolNbr>E1234</protocolNbr>", requestXml);
+            Assert.Contains("<openClinicalData><ODM FileOID=\"F1\"/></openClinicalData>", requestXml);
+            Assert.StartsWith("<?xml", odmData.openClinicalData);
+        }
+
+        // J17
+        [Fact]
+        public void helpersBuildXmlQuoteXPathAndConvertTimes()
+        {
+            Assert.Equal("<values><otherValue name=\"a\" value=\"1\" /></values>", clinicalDataUtil.convertToXml(new Dictionary<string, string> { { "a", "1" } }, "values"));
+            Assert.Equal("'E1234'", ClinicalDataUtil.GenerateConcatForXPath("E1234"));
+            Assert.Equal("concat('O', \"'\", 'Brien ', '\"', 'Jr', '\"', '')", ClinicalDataUtil.GenerateConcatForXPath("O'Brien \"Jr\""));
+            System.DateTime utc = new System.DateTime(2026, 8, 2, 12, 0, 0);
+            Assert.Equal(System.DateTime.SpecifyKind(utc, System.DateTimeKind.Utc).ToLocalTime(), clinicalDataUtil.getLocalDateTime(utc));
+        }
+
+        [Fact]
+        public void blankOrUnknownKeysFindNothing()
+        {
+            Assert.Empty(clinicalDataUtil.getItemDataByIGNameIName(" ", "RACE"));
+            Assert.Empty(clinicalDataUtil.getItemDataByIGNameIName("Standard_Race", ""));
+            Assert.Empty(clinicalDataUtil.getItemDataByIGNameOIDRepeat("Standard_Race", "ID.2192199", " "));
+            Assert.Empty(clinicalDataUtil.getItemDataByIGNameINameRepeat("Standard_Race", "RACE", null));
+            Assert.Null(clinicalDataUtil.getUserByCtepId("99999"));
+            Assert.Null(clinicalDataUtil.getUser("USER.99999"));
+            Location unknown = clinicalDataUtil.getLocation("LOC.UNKNOWN");
+            Assert.Null(unknown.oid);
+            Assert.DoesNotContain(unknown, clinicalDataUtil.locationMap.Values);
+        }
     }
 }

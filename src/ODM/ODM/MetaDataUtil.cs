@@ -1003,6 +1003,14 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         public List<ItemGroup> getPreRequisiteItemGroupsByStudy(string studyName)
         {
             List<ItemGroup> itemGroups = new List<ItemGroup>();
+            foreach (ItemGroup itemGroup in this._itemGroups.Values)
+            {
+                if (itemGroup.mandatory.Equals("Yes")
+                    && (studyName == null || (itemGroup.purpose != null && itemGroup.purpose.ToUpper().Equals(studyName.ToUpper()))))
+                {
+                    itemGroups.Add(itemGroup);
+                }
+            }
             return itemGroups;
         }
 
@@ -1014,7 +1022,20 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         public List<Item> getPreRequisiteItemsByStudy(string studyName)
         {
             List<Item> itemsList = new List<Item>();
-            return null;
+            foreach (ItemGroup itemGroup in getPreRequisiteItemGroupsByStudy(studyName))
+            {
+                foreach (List<Item> items in itemGroup.getItemListMap().Values)
+                {
+                    foreach (Item item in items)
+                    {
+                        if (item.mandatory.Equals("Yes"))
+                        {
+                            itemsList.Add(item);
+                        }
+                    }
+                }
+            }
+            return itemsList;
         }
     }
 }
