@@ -21,7 +21,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         public List<OverrideApproval> overrideApprovalList = new List<OverrideApproval>();
         public override object getValue(ClinicalDataUtil clinicalDataUtil, string validODM, String keyValue, object parent, object child)
         {
-            string searchGroupName_OverrideApprovals = "ODM/ClinicalData/SubjectData/StudyEventData/FormData/OverrideApproval/";
+            string searchGroupName_OverrideApprovals = "";
             StringReader stringReader = new StringReader(validODM);
             XPathDocument xPathDocument = new XPathDocument(stringReader);
             MetaDataUtil metaDataUtil = clinicalDataUtil.getMetaDataUtil();
@@ -68,21 +68,21 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 OverrideApproval overrideApproval = new OverrideApproval();
                 overrideApproval.zLogger = zLogger;
 
-                overrideApproval.reviewerId = GetExtendedValue(searchGroupName_OverrideApprovals, nav, "ReviewerId");
-                overrideApproval.requesterId = GetExtendedValue(searchGroupName_OverrideApprovals, nav, "RequesterId");
-                overrideApproval.overrideStatus = GetExtendedValue(searchGroupName_OverrideApprovals, nav, "OverrideStatus");
-                overrideApproval.overrideCode = GetExtendedValue(searchGroupName_OverrideApprovals, nav, "OverrideCode");
-                overrideApproval.reviewComments = GetExtendedValue(searchGroupName_OverrideApprovals, nav, "ReviewComments");
-                overrideApproval.statusDate = ZString.convertDateTime(GetExtendedValue(searchGroupName_OverrideApprovals, nav, "StatusDate"));
-                overrideApproval.requestDate = ZString.convertDateTime(GetExtendedValue(searchGroupName_OverrideApprovals, nav, "RequestDate"));
-                overrideApproval.failureMessage = GetExtendedValue(searchGroupName_OverrideApprovals, nav, "FailureMessage");
+                overrideApproval.reviewerId = GetExtendedValue(searchGroupName_OverrideApprovals, xNodeIter.Current, "ReviewerId");
+                overrideApproval.requesterId = GetExtendedValue(searchGroupName_OverrideApprovals, xNodeIter.Current, "RequesterId");
+                overrideApproval.overrideStatus = GetExtendedValue(searchGroupName_OverrideApprovals, xNodeIter.Current, "OverrideStatus");
+                overrideApproval.overrideCode = GetExtendedValue(searchGroupName_OverrideApprovals, xNodeIter.Current, "OverrideCode");
+                overrideApproval.reviewComments = GetExtendedValue(searchGroupName_OverrideApprovals, xNodeIter.Current, "ReviewComments");
+                overrideApproval.statusDate = ZString.convertDateTime(GetExtendedValue(searchGroupName_OverrideApprovals, xNodeIter.Current, "StatusDate"));
+                overrideApproval.requestDate = ZString.convertDateTime(GetExtendedValue(searchGroupName_OverrideApprovals, xNodeIter.Current, "RequestDate"));
+                overrideApproval.failureMessage = GetExtendedValue(searchGroupName_OverrideApprovals, xNodeIter.Current, "FailureMessage");
                 overrideApproval.formData = this;
                 this.overrideApprovalList.Add(overrideApproval);
 
                 OverrideItem overrideItem = new OverrideItem();
                 overrideItem.overrideApproval = overrideApproval;
-                overrideItem.itemGroupOID = GetExtendedAttribute(searchGroupName_OverrideApprovals, nav, "OverrideItems/OverrideItem", "ItemGroupOID");
-                overrideItem.itemOID = GetExtendedAttribute(searchGroupName_OverrideApprovals, nav, "OverrideItems/OverrideItem", "ItemOID");
+                overrideItem.itemGroupOID = GetExtendedAttribute(searchGroupName_OverrideApprovals, xNodeIter.Current, "OverrideItems/OverrideItem", "ItemGroupOID");
+                overrideItem.itemOID = GetExtendedAttribute(searchGroupName_OverrideApprovals, xNodeIter.Current, "OverrideItems/OverrideItem", "ItemOID");
                 overrideApproval.overrideItems.Add(overrideItem);
             }
 

@@ -173,14 +173,17 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
         [Fact]
         public void overrideApprovalsLeadToTheirItemData()
         {
-            OverrideApproval approval = Assert.Single(clinicalDataUtil.getOverrideApprovalList("F.3001234.1"));
-            Assert.Equal("Approved", approval.overrideStatus);
-            Assert.Equal(new System.DateTime(2026, 8, 2, 13, 0, 0), approval.statusDate);
-            Assert.Equal("123456", approval.subjectData.subjectKey);
-            Assert.Equal("ID.793", approval.overrideItems[0].itemOID);
+            List<OverrideApproval> approvals = clinicalDataUtil.getOverrideApprovalList("F.3001234.1");
+            Assert.Equal(new[] { "AGE01", "ZIP02" }, approvals.Select(approval => approval.overrideCode));
+            Assert.Equal(new[] { "Approved", "Pending" }, approvals.Select(approval => approval.overrideStatus));
+            Assert.Equal(new System.DateTime(2026, 8, 2, 13, 30, 0), approvals[1].statusDate);
+            Assert.Equal("123456", approvals[1].subjectData.subjectKey);
+            Assert.Equal(new[] { "IG.Header/ID.793", "IG.Standard_Demographics/ID.2006415" }, approvals.Select(approval => approval.overrideItems[0].itemGroupOID + "/" + approval.overrideItems[0].itemOID));
 
             Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataListByOverrideFailureMessage("Patient must be at least 18 years old", "F.3001234.1")));
             Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataListByOverrideCode("AGE01", "F.3001234.1")));
+            Assert.Equal(new List<string> { "IG.Standard_Demographics#1=55901" }, values(clinicalDataUtil.getItemDataListByOverrideFailureMessage("Zip code must be in the registering site's state", "F.3001234.1")));
+            Assert.Equal(new List<string> { "IG.Standard_Demographics#1=55901" }, values(clinicalDataUtil.getItemDataListByOverrideCode("ZIP02", "F.3001234.1")));
         }
 
         // J5
