@@ -43,15 +43,16 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             StringReader stringReader = new StringReader(validODM);
             XPathDocument xPathDocument = new XPathDocument(stringReader);
             String searchGroupNameAuditRecords = "ODM/ClinicalData/SubjectData/AuditRecord";
-            String prefix = searchGroupNameAuditRecords + "/";
+            String prefix = "";
             XPathNavigator nav = xPathDocument.CreateNavigator();
             XPathNodeIterator xNodeIter =  nav.Select(searchGroupNameAuditRecords);
             while (xNodeIter != null && xNodeIter.MoveNext()){
-                String userOID = GetExtendedAttribute(prefix, nav, "UserRef", "UserOID");
+                auditRecord = new AuditRecord();
+                String userOID = GetExtendedAttribute(prefix, xNodeIter.Current, "UserRef", "UserOID");
                 auditRecord._person = clinicalDataUtil.getUser(userOID);
-                userOID = GetExtendedAttribute(prefix, nav, "LocationRef", "LocationOID");
+                userOID = GetExtendedAttribute(prefix, xNodeIter.Current, "LocationRef", "LocationOID");
                 auditRecord._location = clinicalDataUtil.getLocation(userOID);
-                auditRecord.dateTimeStamp = GetExtendedValue(prefix, nav, "DateTimeStamp");
+                auditRecord.dateTimeStamp = GetExtendedValue(prefix, xNodeIter.Current, "DateTimeStamp");
                 auditRecords.Add(auditRecord);
             }
 

@@ -62,7 +62,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             setHeaderData(metaDataUtil);
 
-            xNodeIter = nav.Select("ODM/ClinicalData/SubjectData/StudyEventData/FormData/OverrideApproval");
+            xNodeIter = nav.Select(expString + "/OverrideApproval");
             while (xNodeIter != null && xNodeIter.MoveNext()){
                 
                 OverrideApproval overrideApproval = new OverrideApproval();

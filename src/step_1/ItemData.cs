@@ -197,7 +197,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                         }
                         else{
                            
-                            itemDatas.Add(itemEntry.Key, itemEntry.Value);
+                            itemDatas.Add(itemEntry.Key, new List<ItemData>(itemEntry.Value));
                         }
                         
                     }

@@ -113,6 +113,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 this.investigator = new User();
             }
 
+            locationOIDValue = null;
             xNodeIter = nav.Select("ODM/ClinicalData/SubjectData/SiteRef");
             while (xNodeIter != null && xNodeIter.MoveNext())
             {
@@ -147,10 +148,10 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             sb.AppendLine("       investigator.oid  = " + this.investigator.oid);
 
             sb.AppendLine("             subjectKey  = " + this.subjectKey);
-            sb.AppendLine("             study  = " + this.study.ToString());
-            sb.AppendLine("             location  = " + this.site.ToString());
-            sb.AppendLine("             user = " + this.investigator.ToString());
-            sb.AppendLine("             metadataversion = " + this.metaDataVersion.ToString());
+            sb.AppendLine("             study  = " + this.study);
+            sb.AppendLine("             location  = " + this.site);
+            sb.AppendLine("             user = " + this.investigator);
+            sb.AppendLine("             metadataversion = " + this.metaDataVersion);
 
             bIsNull = this.auditRecord == null;
             if (!bIsNull)

@@ -32,6 +32,20 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal(new[] { "USER.10001", "USER.20002" }, odm.userMap.Keys);
             Assert.Equal(new[] { "LOC.MN001", "LOC.ZALVAFEN" }, odm.locationMap.Keys);
             Assert.Equal("123456", odm.clinicalDataMap["STUDY.E1234"].subjectDataMap["123456"].subjectKey);
+
+            string errorMsg = "";
+            Assert.True(new ClinicalDataUtil().loadClinicalData(Sample.message(), ref errorMsg), errorMsg);
+        }
+
+        [Fact]
+        public void eachAuditRecordKeepsItsOwnValues()
+        {
+            string secondSubject = "<SubjectData SubjectKey=\"123457\"><AuditRecord><UserRef UserOID=\"USER.20002\"/><LocationRef LocationOID=\"LOC.MN001\"/>"
+                + "<DateTimeStamp>2026-08-02T14:25:00</DateTimeStamp></AuditRecord></SubjectData>";
+            ClinicalDataUtil twoSubjects = Sample.loadClinicalData(Sample.message().Replace("</ClinicalData>", secondSubject + "</ClinicalData>"));
+
+            Assert.Equal(new[] { "USER.10001@LOC.ZALVAFEN@2026-08-02T14:20:00", "USER.20002@LOC.MN001@2026-08-02T14:25:00" },
+                twoSubjects.auditRecord.Select(auditRecord => auditRecord.person.oid + "@" + auditRecord.location.oid + "@" + auditRecord.dateTimeStamp));
         }
 
         [Fact]
@@ -67,6 +81,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal("GENDER", gender.item.name);
             Assert.Equal("123456", gender.subjectKey);
             Assert.Equal("Standard_Demographics", gender.itemGroup.name);
+            Assert.Single(clinicalDataUtil.itemDataMap["ID.793"][0].itemGroupData.itemDataMap["ID.793"]);
 
             string odm = clinicalDataUtil.getODM().ToString();
             Assert.Contains("userMap = User", odm);
@@ -75,6 +90,17 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Contains("subjectKey  = 123456", subjectData.ToString());
             Assert.Contains("value = Asian", clinicalDataUtil.getItemGroupData("IG.Standard_Race")[1].ToString());
             Assert.Contains("overrideApprovalList", formData.ToString());
+        }
+
+        [Fact]
+        public void aSubjectWithoutASiteRefHasNoSite()
+        {
+            string message = Sample.message().Replace("<SiteRef LocationOID=\"LOC.MN001\"/>", "").Replace("USER.20002", "LOC.MN001");
+
+            SubjectData subjectData = Sample.loadClinicalData(message).getSubjectData();
+
+            Assert.Equal("LOC.MN001", subjectData.investigator.oid);
+            Assert.Null(subjectData.site.oid);
         }
 
         // J8
@@ -141,6 +167,17 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal(12, clinicalDataUtil.getDemographyNameToIdMap().Count);
         }
 
+        [Fact]
+        public void standardDemographyTakesTheFirstMappedIdInTheDataAndNeedsNoDateOfBirth()
+        {
+            clinicalDataUtil.getDemographyNameToIdMap()[ZAppBlock.ZIPCODE].Insert(0, "2006416");
+            Assert.Equal("55901", clinicalDataUtil.getStandardDemographyObject().zipCode);
+
+            Demography withoutDob = Sample.loadClinicalData(Sample.message().Replace("Value=\"20080215\"", "Value=\"\"")).getStandardDemographyObject();
+            Assert.Equal("F", withoutDob.gender);
+            Assert.Equal(default(System.DateTime), withoutDob.patientDateOfBirth);
+        }
+
         // J11
         [Fact]
         public void usersAndLocationsAreFoundByOidCtepIdAndType()
@@ -184,6 +221,19 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal(new List<string> { "IG.Header#1=20080215" }, values(clinicalDataUtil.getItemDataListByOverrideCode("AGE01", "F.3001234.1")));
             Assert.Equal(new List<string> { "IG.Standard_Demographics#1=55901" }, values(clinicalDataUtil.getItemDataListByOverrideFailureMessage("Zip code must be in the registering site's state", "F.3001234.1")));
             Assert.Equal(new List<string> { "IG.Standard_Demographics#1=55901" }, values(clinicalDataUtil.getItemDataListByOverrideCode("ZIP02", "F.3001234.1")));
+        }
+
+        [Fact]
+        public void overrideApprovalsStayWithTheirFormAndMayNameItemsWithoutData()
+        {
+            string otherForm = "<FormData FormOID=\"F.3001299.1\" TransactionType=\"Insert\"><OverrideApproval><OverrideStatus>Pending</OverrideStatus>"
+                + "<OverrideCode>PID03</OverrideCode><OverrideItems><OverrideItem ItemGroupOID=\"IG.Standard_Patient_Identifier\" ItemOID=\"ID.2179705\"/></OverrideItems></OverrideApproval></FormData>";
+            string message = Sample.message().Replace("</StudyEventData>", otherForm + "</StudyEventData>").Replace("<ItemData ItemOID=\"ID.2006415\" Value=\"55901\"/>", "");
+            ClinicalDataUtil twoForms = Sample.loadClinicalData(message);
+
+            Assert.Equal(new[] { "AGE01", "ZIP02" }, twoForms.getOverrideApprovalList("F.3001234.1").Select(approval => approval.overrideCode));
+            Assert.Equal(new[] { "PID03" }, twoForms.getOverrideApprovalList("F.3001299.1").Select(approval => approval.overrideCode));
+            Assert.Empty(twoForms.getItemDataListByOverrideCode("ZIP02", "F.3001234.1"));
         }
 
         // J5

@@ -25,9 +25,14 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
 
         public static ClinicalDataUtil loadClinicalData()
         {
+            return loadClinicalData(message());
+        }
+
+        public static ClinicalDataUtil loadClinicalData(string message)
+        {
             ClinicalDataUtil clinicalDataUtil = new ClinicalDataUtil(new ZLogger());
             string errorMsg = "";
-            Assert.True(clinicalDataUtil.loadClinicalData(message(), ref errorMsg), errorMsg);
+            Assert.True(clinicalDataUtil.loadClinicalData(message, ref errorMsg), errorMsg);
             return clinicalDataUtil;
         }
 

@@ -388,7 +388,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             _odm.clinicalDataMap[clinicalData.studyOid] = clinicalData;
 
             itemDataMap = (Dictionary<string, List<ItemData>>)itemData.getValue(this, validODM, null, null, null);
-            zLogger.logMessage("Clinical data loaded successfully");
+            notifyLog("Clinical data loaded successfully");
             //load Demography Name to Key Map
             loadDemographyNameToIdMap();
             isClinicalDataLoaded = true;
@@ -576,8 +576,12 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 itemDataMap = this.getItemGroupData("IG.Standard_Demographics")[0].itemDataMap;
                 demo.ethnicity = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.ETHNICITY);
                 demo.gender = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.GENDER);
-                DateTime dt = DateTime.ParseExact(getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.PT_DOB), "yyyyMMdd", new System.Globalization.CultureInfo("en-US"));
-                demo.patientDateOfBirth = dt; 
+                string dob = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.PT_DOB);
+                if (!ZString.isEmpty(dob))
+                {
+                    DateTime dt = DateTime.ParseExact(dob, "yyyyMMdd", new System.Globalization.CultureInfo("en-US"));
+                    demo.patientDateOfBirth = dt; 
+                }
                 demo.countryOfResidence = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.COUNTRY_RES);
                 demo.zipCode = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.ZIPCODE);
 
@@ -596,7 +600,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             catch (Exception e)
             {
                 demo = null;
-                zLogger.logMessage("RandoNode " + e.Message);
+                notifyLog("RandoNode " + e.Message);
             }
             return demo;
 
@@ -703,7 +707,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                     for (int i = 0; i < itemIdList.Count; i++)
                     {
                         itemId = "ID." + itemIdList[i];
-                        itemList = itemDataMap[itemId];
+                        itemList = itemDataMap.ContainsKey(itemId) ? itemDataMap[itemId] : null;
 
                         if (itemList != null && itemList.Count > 0)
                         {
@@ -719,7 +723,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("RandoNode " + e.Message);
+                notifyLog("RandoNode " + e.Message);
             }
             return value;
         }
@@ -779,7 +783,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("RandoNode " + e.Message);
+                notifyLog("RandoNode " + e.Message);
             }
             return valueArray;
         }
@@ -797,7 +801,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         {
             int i;
             List<ItemData> itemList = new List<ItemData>();
-            List<ItemData> itmDataList = itemDataMap[qid];
+            List<ItemData> itmDataList = itemDataMap.ContainsKey(qid) ? itemDataMap[qid] : new List<ItemData>();
             bool groupNameMatch = false;
 
             for (i = 0; i < itmDataList.Count; ++i)
@@ -909,7 +913,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             catch (Exception e)
             {
-                zLogger.logMessage("RandoNode " + e.Message);
+                notifyLog("RandoNode " + e.Message);
             }
         }
 
@@ -958,7 +962,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("RandoNode - getDataEntryPerson: " + ZString.getStackTraceAsString(e));
+                notifyLog("RandoNode - getDataEntryPerson: " + ZString.getStackTraceAsString(e));
             }
 
             return user;
@@ -980,7 +984,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getProtocol: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getProtocol: " + ZString.getStackTraceAsString(e));
             }
             return protocol;
 
@@ -1001,12 +1005,12 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 }
                 else
                 {
-                    zLogger.logMessage("Subject data is null ");
+                    notifyLog("Subject data is null ");
                 }
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getTrackingNum: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getTrackingNum: " + ZString.getStackTraceAsString(e));
             }
             return trackingNumber;
         }
@@ -1026,7 +1030,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getDataEntryLocation: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getDataEntryLocation: " + ZString.getStackTraceAsString(e));
             }
             return location;
         }
@@ -1053,7 +1057,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in isZALVAFENDataEntryPerson: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in isZALVAFENDataEntryPerson: " + ZString.getStackTraceAsString(e));
             }
             return value;
         }
@@ -1112,7 +1116,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getItemDataByMNameQNameRepeat: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getItemDataByMNameQNameRepeat: " + ZString.getStackTraceAsString(e));
             }
             return itemList;
         }
@@ -1162,7 +1166,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getItemDataMaxRepeat: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getItemDataMaxRepeat: " + ZString.getStackTraceAsString(e));
             }
             return maxRowCount;
         }
@@ -1266,7 +1270,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getMetaDataVersionOId: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getMetaDataVersionOId: " + ZString.getStackTraceAsString(e));
             }
             return dataVersionOID;
         }
@@ -1284,7 +1288,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getMetaDataOpenVersionDateString: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getMetaDataOpenVersionDateString: " + ZString.getStackTraceAsString(e));
             }
             return tokens[2];
         }
@@ -1303,7 +1307,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getUserByCtepId: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getUserByCtepId: " + ZString.getStackTraceAsString(e));
             }
             return user;
         }
@@ -1344,7 +1348,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getUsersByOpenUserType: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getUsersByOpenUserType: " + ZString.getStackTraceAsString(e));
             }
             return users;
         }
@@ -1362,7 +1366,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getSiteRegistrars: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getSiteRegistrars: " + ZString.getStackTraceAsString(e));
             }
             return users;
         }
@@ -1400,7 +1404,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getAvailableOpenUserTypes: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getAvailableOpenUserTypes: " + ZString.getStackTraceAsString(e));
             }
             return openUserTypes;
         }
@@ -1437,7 +1441,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getActionByAncillaryStudy: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getActionByAncillaryStudy: " + ZString.getStackTraceAsString(e));
             }
             return action;
         }
@@ -1475,7 +1479,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getAncillaryStudiesToProcess: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getAncillaryStudiesToProcess: " + ZString.getStackTraceAsString(e));
             }
             return protocolList;
         }
@@ -1507,7 +1511,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getAncillaryStudiesToProcess: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getAncillaryStudiesToProcess: " + ZString.getStackTraceAsString(e));
             }
             return protocolList;
         }
@@ -1547,7 +1551,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getItemDataListByItemItemGroupStudy: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getItemDataListByItemItemGroupStudy: " + ZString.getStackTraceAsString(e));
             }
             return itemDataList;
         }
@@ -1569,7 +1573,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getLocalDateTime: " + ZString.getStackTraceAsString(e));
+                notifyLog("Exception in getLocalDateTime: " + ZString.getStackTraceAsString(e));
             }
             return localTimeVal;
         }
@@ -1608,7 +1612,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             xmlBuilder.Append(">");
             foreach (KeyValuePair<string, string> map in valueMap)
             {
-                xmlBuilder.Append("<otherValue name=\"" + map.Key + "\"" + " value=\"" + map.Value + "\"" + " />");
+                xmlBuilder.Append("<otherValue name=\"" + System.Security.SecurityElement.Escape(map.Key) + "\"" + " value=\"" + System.Security.SecurityElement.Escape(map.Value) + "\"" + " />");
             }
             xmlBuilder.Append("</");
             xmlBuilder.Append(root);
