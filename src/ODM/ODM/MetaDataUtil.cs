@@ -86,7 +86,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             metaDataFileFound = true;
 
-            TextReader textReader = new StreamReader(metadata_xml_location);
+            using TextReader textReader = new StreamReader(metadata_xml_location);
             XmlSerializer serializer = new XmlSerializer(typeof(org.CDISC.ODM.ODM));
             this._metaData = (org.CDISC.ODM.ODM)serializer.Deserialize(textReader);
             textReader.Close();
@@ -149,6 +149,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                                     codeListItem.translatedText = codeListItemType.Decode.TranslatedText[0].Value;
                                     codeListItem.rank = codeListItemType.Rank;
                                     _codeLists[codeList.OID].codeListItemList.Add(codeListItem);
+                                    break;
                                 }
                             }
                         }
@@ -513,7 +514,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage(ZString.getStackTraceAsString(e));
+                zLogger?.logMessage(ZString.getStackTraceAsString(e));
             }
             return value;
         }
@@ -530,7 +531,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage(ZString.getStackTraceAsString(e));
+                zLogger?.logMessage(ZString.getStackTraceAsString(e));
             }
             return study;
         }
@@ -564,7 +565,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage(ZString.getStackTraceAsString(e));
+                zLogger?.logMessage(ZString.getStackTraceAsString(e));
             }
             return studies;
         }
@@ -578,7 +579,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage(ZString.getStackTraceAsString(e));
+                zLogger?.logMessage(ZString.getStackTraceAsString(e));
             }
             return mainStudy;
         }
@@ -620,7 +621,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception ez)
             {
-                zLogger.logMessage("Exception in isRecurring: " + ZString.getStackTraceAsString(ez));
+                zLogger?.logMessage("Exception in isRecurring: " + ZString.getStackTraceAsString(ez));
             }
             return isRecurring;
         }
@@ -641,7 +642,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                     while (itemGroupEnum.MoveNext())
                     {
                         itemGroup = (ItemGroup)itemGroupEnum.Current;
-                        if (itemGroup != null && itemGroup.purpose != null && itemGroup.purpose.ToUpper().Equals(study))
+                        if (itemGroup != null && itemGroup.purpose != null && itemGroup.purpose.ToUpper().Equals(study.ToUpper()))
                         {
                             itemGroups.Add(itemGroup);
                         }
@@ -650,7 +651,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("getItemGroupsByStudy exception: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("getItemGroupsByStudy exception: " + ZString.getStackTraceAsString(e));
             }
             return itemGroups;
         }
@@ -682,7 +683,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getItemGroupByModNameStudy: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("Exception in getItemGroupByModNameStudy: " + ZString.getStackTraceAsString(e));
             }
             return itemGroup;
         }
@@ -709,7 +710,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getTranslatedTextByCodeList: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("Exception in getTranslatedTextByCodeList: " + ZString.getStackTraceAsString(e));
             }
             return value;
         }
@@ -756,7 +757,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getItemsByItemOidItemGroupStudy: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("Exception in getItemsByItemOidItemGroupStudy: " + ZString.getStackTraceAsString(e));
             }
             return items;
         }
@@ -805,7 +806,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getItemsByStudy: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("Exception in getItemsByStudy: " + ZString.getStackTraceAsString(e));
             }
             return items;
         }
@@ -873,7 +874,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getItemsByItemGroupStudy: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("Exception in getItemsByItemGroupStudy: " + ZString.getStackTraceAsString(e));
             }
             return items;
         }
@@ -890,7 +891,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getStudyByItemItemGroup: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("Exception in getStudyByItemItemGroup: " + ZString.getStackTraceAsString(e));
             }
             return study;
         }
@@ -951,7 +952,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getCodeListItemByCodedValue: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("Exception in getCodeListItemByCodedValue: " + ZString.getStackTraceAsString(e));
             }
             return codeListBco;
         }
@@ -990,7 +991,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             }
             catch (Exception e)
             {
-                zLogger.logMessage("Exception in getTranslatedTextByItemNCodedValue: " + ZString.getStackTraceAsString(e));
+                zLogger?.logMessage("Exception in getTranslatedTextByItemNCodedValue: " + ZString.getStackTraceAsString(e));
             }
             return value;
         }
