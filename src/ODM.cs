@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using com.Jalvato.ZALVAFEN.zdk.app;
@@ -32,7 +33,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 		public object getValue(ClinicalDataUtil clinicalDataUtil, string validODM, string keyValue, object parent, object child)
 		{
 			StringReader sr = new StringReader(validODM);
-			XPathDocument xdoc = new XPathDocument(sr);
+			XPathDocument xdoc = new XPathDocument(XmlReader.Create(sr, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
 			string nodeStr = "ODM";
 			XPathNavigator nav = xdoc.CreateNavigator();
 			XPathNodeIterator nodes = nav.Select(nodeStr);
@@ -135,7 +136,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 		public override object getValue(ClinicalDataUtil clinicalDataUtil, string validODM, string keyValue, object parent, object child)
 		{
 			StringReader sr = new StringReader(validODM);
-			XPathDocument xdoc = new XPathDocument(sr);
+			XPathDocument xdoc = new XPathDocument(XmlReader.Create(sr, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
 			string nodeStr = "ODM/ClinicalData";
 			XPathNavigator nav = xdoc.CreateNavigator();
 			XPathNodeIterator nodes = nav.Select(nodeStr);

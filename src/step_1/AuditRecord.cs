@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using System.Collections.Generic;
@@ -41,7 +42,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             List<AuditRecord> auditRecords = new List<AuditRecord>();
             AuditRecord auditRecord = new AuditRecord();
             StringReader stringReader = new StringReader(validODM);
-            XPathDocument xPathDocument = new XPathDocument(stringReader);
+            XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             String searchGroupNameAuditRecords = "ODM/ClinicalData/SubjectData/AuditRecord";
             String prefix = "";
             XPathNavigator nav = xPathDocument.CreateNavigator();

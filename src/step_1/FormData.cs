@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using System.Collections.Generic;
@@ -23,7 +24,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         {
             string searchGroupName_OverrideApprovals = "";
             StringReader stringReader = new StringReader(validODM);
-            XPathDocument xPathDocument = new XPathDocument(stringReader);
+            XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             MetaDataUtil metaDataUtil = clinicalDataUtil.getMetaDataUtil();
             XPathNavigator nav = xPathDocument.CreateNavigator();
             String expString = "ODM/ClinicalData/SubjectData/StudyEventData/FormData";

@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using System.Xml.Serialization;
@@ -131,7 +132,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             Dictionary<String, List<ItemData>> itemDatas = new Dictionary<String, List<ItemData>>();
             List<ItemData> itemDataMatchesList = new List<ItemData>();
             StringReader stringReader = new StringReader(validODM);
-            XPathDocument xPathDocument = new XPathDocument(stringReader);
+            XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             XPathNavigator nav = xPathDocument.CreateNavigator();
             MetaDataUtil metaDataUtil = clinicalDataUtil.getMetaDataUtil();
             string expString = "ODM/ClinicalData/SubjectData/StudyEventData/FormData/ItemGroupData[@ItemGroupOID =" +  ClinicalDataUtil.GenerateConcatForXPath(igData.oid) +
@@ -171,7 +172,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             Dictionary<String, List<ItemGroupData>> itemGroupDataMap = new Dictionary<String, List<ItemGroupData>>();
 
             StringReader stringReader = new StringReader(validODM);
-            XPathDocument xPathDocument = new XPathDocument(stringReader);
+            XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             XPathNavigator nav = xPathDocument.CreateNavigator();
             
             this.itemGroupData = (ItemGroupData)parent;

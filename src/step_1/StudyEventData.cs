@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using System.Xml.Serialization;
@@ -21,7 +22,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         public override object getValue(ClinicalDataUtil clinicalDataUtil, string validODM, String keyValue, object parent, object child) {
 
             StringReader stringReader = new StringReader(validODM);
-            XPathDocument xPathDocument = new XPathDocument(stringReader);
+            XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             XPathNavigator nav = xPathDocument.CreateNavigator();
             XPathNodeIterator xNodeIter;
             xNodeIter = nav.Select("ODM/ClinicalData/SubjectData/StudyEventData"); 

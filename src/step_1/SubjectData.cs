@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using System.Xml.Serialization;
@@ -53,7 +54,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             
             String locationOIDValue = null;
             StringReader stringReader = new StringReader(validODM);
-            XPathDocument xPathDocument = new XPathDocument(stringReader);
+            XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             String expString = "ODM/ClinicalData/SubjectData";
             XPathNavigator nav = xPathDocument.CreateNavigator();
 
