@@ -80,11 +80,14 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 overrideApproval.formData = this;
                 this.overrideApprovalList.Add(overrideApproval);
 
-                OverrideItem overrideItem = new OverrideItem();
-                overrideItem.overrideApproval = overrideApproval;
-                overrideItem.itemGroupOID = GetExtendedAttribute(searchGroupName_OverrideApprovals, xNodeIter.Current, "OverrideItems/OverrideItem", "ItemGroupOID");
-                overrideItem.itemOID = GetExtendedAttribute(searchGroupName_OverrideApprovals, xNodeIter.Current, "OverrideItems/OverrideItem", "ItemOID");
-                overrideApproval.overrideItems.Add(overrideItem);
+                XPathNodeIterator overrideItemIter = xNodeIter.Current.Select("OverrideItems/OverrideItem");
+                while (overrideItemIter != null && overrideItemIter.MoveNext()){
+                    OverrideItem overrideItem = new OverrideItem();
+                    overrideItem.overrideApproval = overrideApproval;
+                    overrideItem.itemGroupOID = overrideItemIter.Current.GetAttribute("ItemGroupOID", String.Empty);
+                    overrideItem.itemOID = overrideItemIter.Current.GetAttribute("ItemOID", String.Empty);
+                    overrideApproval.overrideItems.Add(overrideItem);
+                }
             }
 
             return this;

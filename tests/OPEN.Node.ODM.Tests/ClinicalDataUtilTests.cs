@@ -35,6 +35,9 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
 
             string errorMsg = "";
             Assert.True(new ClinicalDataUtil().loadClinicalData(Sample.message(), ref errorMsg), errorMsg);
+
+            string namespaceFirst = Sample.message().Replace(" xmlns=\"http://www.cdisc.org/ns/odm/v1.3\">", ">").Replace("<ODM ", "<ODM xmlns=\"http://www.cdisc.org/ns/odm/v1.3\" ");
+            Assert.Equal("Registration", Sample.loadClinicalData(namespaceFirst).getODM().openMessageType);
         }
 
         [Fact]
@@ -227,12 +230,15 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
         public void overrideApprovalsStayWithTheirFormAndMayNameItemsWithoutData()
         {
             string otherForm = "<FormData FormOID=\"F.3001299.1\" TransactionType=\"Insert\"><OverrideApproval><OverrideStatus>Pending</OverrideStatus>"
-                + "<OverrideCode>PID03</OverrideCode><OverrideItems><OverrideItem ItemGroupOID=\"IG.Standard_Patient_Identifier\" ItemOID=\"ID.2179705\"/></OverrideItems></OverrideApproval></FormData>";
+                + "<OverrideCode>PID03</OverrideCode><OverrideItems><OverrideItem ItemGroupOID=\"IG.Standard_Patient_Identifier\" ItemOID=\"ID.2179705\"/>"
+                + "<OverrideItem ItemGroupOID=\"IG.Standard_Patient_Identifier\" ItemOID=\"ID.780\"/></OverrideItems></OverrideApproval></FormData>";
             string message = Sample.message().Replace("</StudyEventData>", otherForm + "</StudyEventData>").Replace("<ItemData ItemOID=\"ID.2006415\" Value=\"55901\"/>", "");
             ClinicalDataUtil twoForms = Sample.loadClinicalData(message);
 
             Assert.Equal(new[] { "AGE01", "ZIP02" }, twoForms.getOverrideApprovalList("F.3001234.1").Select(approval => approval.overrideCode));
-            Assert.Equal(new[] { "PID03" }, twoForms.getOverrideApprovalList("F.3001299.1").Select(approval => approval.overrideCode));
+            OverrideApproval otherFormsApproval = Assert.Single(twoForms.getOverrideApprovalList("F.3001299.1"));
+            Assert.Equal("PID03", otherFormsApproval.overrideCode);
+            Assert.Equal(new[] { "ID.2179705", "ID.780" }, otherFormsApproval.overrideItems.Select(overrideItem => overrideItem.itemOID));
             Assert.Empty(twoForms.getItemDataListByOverrideCode("ZIP02", "F.3001234.1"));
         }
 

@@ -327,7 +327,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             int start = clinicalDataXml.IndexOf("<ODM");
             int endx = clinicalDataXml.IndexOf("xmlns");
             int end = clinicalDataXml.IndexOf(">", start);
-            this.validODM = clinicalDataXml.Substring(start, endx - start) + ">";
+            this.validODM = System.Text.RegularExpressions.Regex.Replace(clinicalDataXml.Substring(start, end - start), "\\s+xmlns\\s*=\\s*(\"[^\"]*\"|'[^']*')", "") + ">";
             this.validODM += clinicalDataXml.Substring(end + 1);
 
             notifyLog("Constructing ClinicalDataUtil...");
