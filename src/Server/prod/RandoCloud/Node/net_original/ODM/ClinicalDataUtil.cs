@@ -325,7 +325,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             clinicalDataXml = clinicalData_xml;
 
             int start = clinicalDataXml.IndexOf("<ODM");
-            int endx = clinicalDataXml.IndexOf("xmlns");
             int end = clinicalDataXml.IndexOf(">", start);
             this.validODM = System.Text.RegularExpressions.Regex.Replace(clinicalDataXml.Substring(start, end - start), "\\s+xmlns\\s*=\\s*(\"[^\"]*\"|'[^']*')", "") + ">";
             this.validODM += clinicalDataXml.Substring(end + 1);
