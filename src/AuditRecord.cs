@@ -49,10 +49,10 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             XPathNodeIterator xNodeIter =  nav.Select(searchGroupNameAuditRecords);
             while (xNodeIter != null && xNodeIter.MoveNext()){
                 auditRecord = new AuditRecord();
-                String userOID = GetExtendedAttribute(prefix, xNodeIter.Current, "UserRef", "UserOID");
-                auditRecord._person = clinicalDataUtil.getUser(userOID);
-                userOID = GetExtendedAttribute(prefix, xNodeIter.Current, "LocationRef", "LocationOID");
-                auditRecord._location = clinicalDataUtil.getLocation(userOID);
+                String refOID = GetExtendedAttribute(prefix, xNodeIter.Current, "UserRef", "UserOID");
+                auditRecord._person = clinicalDataUtil.getUser(refOID);
+                refOID = GetExtendedAttribute(prefix, xNodeIter.Current, "LocationRef", "LocationOID");
+                auditRecord._location = clinicalDataUtil.getLocation(refOID);
                 auditRecord.dateTimeStamp = GetExtendedValue(prefix, xNodeIter.Current, "DateTimeStamp");
                 auditRecords.Add(auditRecord);
             }

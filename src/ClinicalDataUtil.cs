@@ -216,49 +216,49 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         private string findFullPath(string filename, string relativePath)
         {
             string directory = "";
-            string connectivityHome = Environment.GetEnvironmentVariable("ZALVAFEN_HOME", EnvironmentVariableTarget.Machine);
+            string zalvafenHome = Environment.GetEnvironmentVariable("ZALVAFEN_HOME", EnvironmentVariableTarget.Machine);
             try
             {
                 notifyLog("Looking up file " + filename + "...");
                 notifyLog("Reading ZALVAFEN_HOME path from environment variable...");
 
-                if (connectivityHome == null)
+                if (zalvafenHome == null)
                 {
                     notifyLog("ZALVAFEN_HOME EnvironmentVariable cannot be retrieved.");
                 }
-                else if (connectivityHome == "")
+                else if (zalvafenHome == "")
                 {
                     notifyLog("ZALVAFEN_HOME EnvironmentVariable has no value.");
                 }
-                else if (!Directory.Exists(connectivityHome + relativePath))
+                else if (!Directory.Exists(zalvafenHome + relativePath))
                 {
-                    notifyLog(connectivityHome + relativePath);
+                    notifyLog(zalvafenHome + relativePath);
                     notifyLog("The above file location does not represent an existing directory.");
                 }
                 else
                 {
-                    notifyLog("ZALVAFEN_HOME EnvironmentVariable is (" + connectivityHome + ")");
+                    notifyLog("ZALVAFEN_HOME EnvironmentVariable is (" + zalvafenHome + ")");
                 }
 
                 // If the environment variable does not exist, then default the current executing location to the DH location
-                if (connectivityHome == null || connectivityHome == "" || !Directory.Exists(connectivityHome + relativePath))
+                if (zalvafenHome == null || zalvafenHome == "" || !Directory.Exists(zalvafenHome + relativePath))
                 {
-                    string metacode1 = "D:\\ZALVAFEN\\Applications\\" + relativePath;
-                    string metacode2 = "C:\\ZALVAFEN\\Applications\\" + relativePath;
-                    if (Directory.Exists(metacode1))
+                    string dDriveDirectory = "D:\\ZALVAFEN\\Applications\\" + relativePath;
+                    string cDriveDirectory = "C:\\ZALVAFEN\\Applications\\" + relativePath;
+                    if (Directory.Exists(dDriveDirectory))
                     {
-                        directory = metacode1;
+                        directory = dDriveDirectory;
                     }
-                    else if (Directory.Exists(metacode2))
+                    else if (Directory.Exists(cDriveDirectory))
                     {
-                        directory = metacode2;
+                        directory = cDriveDirectory;
                     }
                     else
                         directory = new FileInfo(Assembly.GetEntryAssembly().Location).DirectoryName;
                 }
                 else
                 {
-                    directory = connectivityHome + relativePath;
+                    directory = zalvafenHome + relativePath;
                 }
             }
             catch (Exception)
@@ -352,16 +352,16 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             if (_metadataFileName != null)
             {
                 notifyLog("Constructing MetaDataUtil from file " + _metadataFileName + "...");
-                bool useOriginalFile = true;
+                bool metaDataLoadFailed = true;
                 if (isPathUnderDirectory(_metadataFileName, metaDirectory) && File.Exists(_metadataFileName))
                 {
                     if (_metaDataUtil.loadMetaData(_metadataFileName, ref errorMsg))
                     {
                         notifyLog("MetaDataUtil constructed successfully.");
-                        useOriginalFile = false;
+                        metaDataLoadFailed = false;
                     }
                 }
-                if (useOriginalFile)
+                if (metaDataLoadFailed)
                 {
                     errorMsg = errorMsg + "<BR>Metadata file (" + studyOId.Substring(2) + ") not found <BR> - MetaDataUtil loading failed<BR>";
                     notifyLog("ERROR: MetaDataUtil loading failed.");
@@ -933,10 +933,10 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             string tempOpenClinicalData = odmData.openClinicalData;
             odmData.openClinicalData = "LongString";
-            XmlSerializer xmlSerilizer = new XmlSerializer(typeof(OpenRequestObjects));
+            XmlSerializer xmlSerializer = new XmlSerializer(typeof(OpenRequestObjects));
             TextWriter serializedRequest = new StringWriter();
 
-            xmlSerilizer.Serialize(serializedRequest, openRequestObjects);
+            xmlSerializer.Serialize(serializedRequest, openRequestObjects);
             odmData.openClinicalData = tempOpenClinicalData;
             tempOpenClinicalData = tempOpenClinicalData.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
 
@@ -1627,8 +1627,8 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         {
             string result = string.Empty;
             string workingCopy = a_xPathQueryString;
-            char[] singleQuotes = new char[2] { '\'', '"' };
-            int firstQuotePosition = workingCopy.IndexOfAny(singleQuotes);
+            char[] quotes = new char[2] { '\'', '"' };
+            int firstQuotePosition = workingCopy.IndexOfAny(quotes);
 
             if (firstQuotePosition == -1)
             {
@@ -1652,7 +1652,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                     }
 
                     workingCopy = workingCopy.Substring(firstQuotePosition + 1, workingCopy.Length - firstQuotePosition - 1);
-                    firstQuotePosition = workingCopy.IndexOfAny(singleQuotes);
+                    firstQuotePosition = workingCopy.IndexOfAny(quotes);
                 }
 
                 result = result + "'" + workingCopy + "')";

@@ -209,7 +209,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                     }
 
                     
-                    int headerMandatoryItemCount = 0;
+                    int ungroupedItemCount = 0;
                     foreach (org.CDISC.ODM.ODMcomplexTypeDefinitionItemGroupDef itemGroupDef in metaDataVersion.ItemGroupDef)
                     {
                         _itemGroups[itemGroupDef.OID] = new ItemGroup(itemGroupDef.OID);
@@ -221,19 +221,19 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                         foreach (org.CDISC.ODM.ODMcomplexTypeDefinitionItemRef itemRef in itemGroupDef.ItemRef)
                         {
                             List<Item> items = _itemListMap[itemRef.ItemOID];
-                            var multiItemsSameOid = false;
-                            headerMandatoryItemCount = 0;
+                            var hasUngroupedItem = false;
+                            ungroupedItemCount = 0;
                             for (int i = 0; i < items.Count; i++)
                             {
                                 if (items[i].itemGroup.name == null || items[i].itemGroup.name.Equals(""))
                                 {
-                                    headerMandatoryItemCount++;
+                                    ungroupedItemCount++;
                                     break;
                                 }
                             }
-                            if (headerMandatoryItemCount > 0)
+                            if (ungroupedItemCount > 0)
                             {
-                                multiItemsSameOid = true;
+                                hasUngroupedItem = true;
                             }
                             Item itemWithMultiParents = null;
                             foreach (Item item in items)
@@ -245,12 +245,12 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                                     itemList = _itemGroups[itemGroupDef.OID].getItemListMap()[itemRef.ItemOID];
                                 }
 
-                                if (multiItemsSameOid || itemList == null)
+                                if (hasUngroupedItem || itemList == null)
                                 {
                                     itemList = new List<Item>();
                                 }
 
-                                if (!multiItemsSameOid)
+                                if (!hasUngroupedItem)
                                 {
                                     itemWithMultiParents = new Item(item.oid, item.name, " ", item.dataType,
                                         " ", item.dictionary, item.version, item.cdePublicId, item.sasFieldName,
@@ -269,7 +269,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                                 }
                                 _itemGroups[itemGroupDef.OID].getItemListMap()[itemRef.ItemOID] = itemList;
                             }
-                            if (!multiItemsSameOid && itemWithMultiParents != null)
+                            if (!hasUngroupedItem && itemWithMultiParents != null)
                             {
                                 items.Add(itemWithMultiParents);
                             }

@@ -18,13 +18,13 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 		private DateTime _creationDateTime;
 		private string _granularity = "";
 		private DateTime _asOfDateTime;
-		private string _oPENMessageType;
+		private string _openMessageType;
 		public string fileType { get { return _fileType; } set { _fileType = value; } }
 		public string fileOid { get { return _fileOid; } set { _fileOid = value; } }
 		public DateTime creationDateTime { get { return _creationDateTime; } set { _creationDateTime = value; } }
 		public string granularity { get { return _granularity; } set { _granularity = value; } }
 		public DateTime asOfDateTime { get { return _asOfDateTime; } set { _asOfDateTime = value; } }
-		public string openMessageType { get { return _oPENMessageType; } set { _oPENMessageType = value; } }
+		public string openMessageType { get { return _openMessageType; } set { _openMessageType = value; } }
 		public Dictionary<string, User> userMap = new Dictionary<string, User>();
 		public Dictionary<string, Location> locationMap = new Dictionary<string, Location>();
 		public Dictionary<string, ClinicalData> clinicalDataMap = new Dictionary<string, ClinicalData>();

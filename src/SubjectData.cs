@@ -52,7 +52,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         public override object getValue(ClinicalDataUtil clinicalDataUtil, string validODM, String keyValue, object parent, object child)
         {
             
-            String locationOIDValue = null;
+            String refOIDValue = null;
             StringReader stringReader = new StringReader(validODM);
             XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             String expString = "ODM/ClinicalData/SubjectData";
@@ -93,8 +93,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 studyEventData.getValue(clinicalDataUtil, validODM, null, this, null);
             }
 
-            bIsEmpty = this.studyEventDataMap.ContainsKey(studyEventData.oid);
-            if (!bIsEmpty)
+            if (!this.studyEventDataMap.ContainsKey(studyEventData.oid))
             {
                 this.studyEventDataMap.Add(studyEventData.oid, studyEventData);
             }
@@ -103,28 +102,28 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
              
             xNodeIter = nav.Select("ODM/ClinicalData/SubjectData/InvestigatorRef");
             while (xNodeIter != null && xNodeIter.MoveNext()){
-                locationOIDValue = xNodeIter.Current.GetAttribute("UserOID", String.Empty);
+                refOIDValue = xNodeIter.Current.GetAttribute("UserOID", String.Empty);
             }
 
-            bIsEmpty = ZString.isEmpty(locationOIDValue);
+            bIsEmpty = ZString.isEmpty(refOIDValue);
             if (!bIsEmpty){
-                this.investigator = clinicalDataUtil.getUser(locationOIDValue);
+                this.investigator = clinicalDataUtil.getUser(refOIDValue);
             }
             else{
                 this.investigator = new User();
             }
 
-            locationOIDValue = null;
+            refOIDValue = null;
             xNodeIter = nav.Select("ODM/ClinicalData/SubjectData/SiteRef");
             while (xNodeIter != null && xNodeIter.MoveNext())
             {
 
-                locationOIDValue = xNodeIter.Current.GetAttribute("LocationOID", String.Empty);
+                refOIDValue = xNodeIter.Current.GetAttribute("LocationOID", String.Empty);
             }
 
-            bIsEmpty = ZString.isEmpty(locationOIDValue);
+            bIsEmpty = ZString.isEmpty(refOIDValue);
             if (!bIsEmpty){
-                this.site = clinicalDataUtil.getLocation(locationOIDValue);
+                this.site = clinicalDataUtil.getLocation(refOIDValue);
             }
             else{
                 this.site = new Location();

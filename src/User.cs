@@ -318,7 +318,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 			XPathDocument xpathDoc = new XPathDocument(XmlReader.Create(stringReader, readerSettings));
 			string xpathUserSelect = "ODM/AdminData/User";
 			XPathNavigator navigator = xpathDoc.CreateNavigator();
-			string otherUserType;
+			string openUserType;
 			XPathNodeIterator userIter = navigator.Select(xpathUserSelect);
 			while (  userIter != null 
 				  && userIter.MoveNext())
@@ -328,7 +328,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 				tmpUser.oid = userIter.Current.GetAttribute("OID", String.Empty);
 				string xpathProps = "ODM/AdminData/User[@OID = "  + 
 					ClinicalDataUtil.GenerateConcatForXPath(tmpUser.oid) + "]/";
-				otherUserType = userIter.Current.GetAttribute("OPENUserType", String.Empty);
+				openUserType = userIter.Current.GetAttribute("OPENUserType", String.Empty);
 				if (!userMap.ContainsKey(tmpUser.oid))
 				{
 					userMap.Add(tmpUser.oid, tmpUser);
@@ -336,7 +336,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 					tmpUser.ctepId		= userIter.Current.GetAttribute("CtepId", String.Empty);
 
 					tmpUser.openUserTypeList = new List<string>();
-					tmpUser.openUserTypeList.Add(otherUserType);
+					tmpUser.openUserTypeList.Add(openUserType);
 
 					tmpUser.email		= GetExtendedValue(xpathProps, navigator, "Email");
 					tmpUser.firstName	= GetExtendedValue(xpathProps, navigator, "FirstName");
@@ -361,15 +361,15 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 				else
 				{
 					tmpUser = (User) userMap[tmpUser.oid];
-					tmpUser.openUserTypeList.Add(otherUserType);
+					tmpUser.openUserTypeList.Add(openUserType);
 					if (ZString.convertNull(tmpUser.openUserType_CSL).Length > 0 )
 					{
-						otherUserType = "," + otherUserType;
+						openUserType = "," + openUserType;
 					}
 
 				}
 				tmpUser.odm = (ODM) parent;
-				tmpUser.openUserType_CSL += otherUserType;
+				tmpUser.openUserType_CSL += openUserType;
 			}
 			return userMap;
 		}
