@@ -40,7 +40,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         public override object getValue(ClinicalDataUtil clinicalDataUtil, string validODM, String keyValue, object parent, object child)
         {
             List<AuditRecord> auditRecords = new List<AuditRecord>();
-            AuditRecord auditRecord = new AuditRecord();
+            AuditRecord auditRecord;
             StringReader stringReader = new StringReader(validODM);
             XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             String searchGroupNameAuditRecords = "ODM/ClinicalData/SubjectData/AuditRecord";

@@ -391,7 +391,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             //load Demography Name to Key Map
             loadDemographyNameToIdMap();
             isClinicalDataLoaded = true;
-            User dataEntryPerson = getDataEntryPerson();
+            getDataEntryPerson();
             return true;
         }
 
@@ -562,35 +562,27 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             try
             {
                 demo = new Demography();
-                Dictionary<string, List<ItemData>> itemDataMap = new Dictionary<string, List<ItemData>>();
-
-                itemDataMap = this.getItemGroupData("IG.Standard_Patient_Identifier")[0].itemDataMap;
+                Dictionary<string, List<ItemData>> itemDataMap = this.getItemGroupData("IG.Standard_Patient_Identifier")[0].itemDataMap;
                 demo.lastInitial = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.LAST_INITIAL);
                 demo.firstInitial = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.FIRST_INITIAL);
                 demo.middleInitial = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.MIDDLE_INITIAL);
                 demo.patientSsn = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.PT_SSN);
                 demo.patientHospitalNbr = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.PT_HOSPITAL_NBR);
 
-                itemDataMap = new Dictionary<string, List<ItemData>>();
                 itemDataMap = this.getItemGroupData("IG.Standard_Demographics")[0].itemDataMap;
                 demo.ethnicity = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.ETHNICITY);
                 demo.gender = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.GENDER);
                 string dob = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.PT_DOB);
                 if (!ZString.isEmpty(dob))
                 {
-                    DateTime dt = DateTime.ParseExact(dob, "yyyyMMdd", new System.Globalization.CultureInfo("en-US"));
-                    demo.patientDateOfBirth = dt; 
+                    demo.patientDateOfBirth = DateTime.ParseExact(dob, "yyyyMMdd", new System.Globalization.CultureInfo("en-US"));
                 }
                 demo.countryOfResidence = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.COUNTRY_RES);
                 demo.zipCode = getSingleValueFromItemDataMap(itemDataMap, ZAppBlock.ZIPCODE);
 
-                itemDataMap = new Dictionary<string, List<ItemData>>();
-                string[] modRaceArray = getRepeatingValueArray("IG.Standard_Race", ZAppBlock.RACE);
-                demo.raceArray = modRaceArray;
+                demo.raceArray = getRepeatingValueArray("IG.Standard_Race", ZAppBlock.RACE);
 
-                itemDataMap = new Dictionary<string, List<ItemData>>();
-                string[] methodsOfPayment = getRepeatingValueArray("IG.Standard_Method_of_Payment", ZAppBlock.PAYMENT_METHOD);
-                demo.methodOfPaymentArray = methodsOfPayment;
+                demo.methodOfPaymentArray = getRepeatingValueArray("IG.Standard_Method_of_Payment", ZAppBlock.PAYMENT_METHOD);
 
 
 
@@ -738,10 +730,9 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         {
             string qid = "";
             List<ItemData> itemList = null;
-            List<string> valueList = new List<string>(); ;
+            List<string> valueList = new List<string>();
             string[] valueArray = null;
             ItemData item = null;
-            int counter = 0;
             try
             {
                 modName = ZString.convertNull(modName);
@@ -764,7 +755,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                                 if (item != null && item.value != null && item.value.Length >0)
                                 {
                                     valueList.Add(item.value);
-                                    counter++;
                                 }
                             }
                             break;
@@ -839,7 +829,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                     else
                     {
                         itemList.Add(item);
-                        groupNameMatch = true;
                     }
                 }
             }
@@ -1197,7 +1186,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             List<ItemData> itemDataList = new List<ItemData>();
             List<OverrideItem> overrideItemList = new List<OverrideItem>();
-            OverrideItem overrideItem = null;
             int i;
 
             for (i = 0; i < approvalList.Count; ++i)
@@ -1205,9 +1193,8 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 if (approvalList[i].failureMessage.Equals(ovrrdeFailureMsg))
                 {
                     overrideItemList = approvalList[i].overrideItems;
-                    foreach (OverrideItem el in overrideItemList)
+                    foreach (OverrideItem overrideItem in overrideItemList)
                     {
-                        overrideItem = el;
                         List<ItemData> itemList = getItemDataByMNameQIdRepeat(overrideItem.itemGroupOID.Substring(3), overrideItem.itemOID, -1);
                         for (int j = 0; j < itemList.Count; j++)
                         {
@@ -1233,7 +1220,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
             List<ItemData> itemDataList = new List<ItemData>();
             List<OverrideItem> overrideItemList = new List<OverrideItem>();
-            OverrideItem overrideItem = null;
             int i;
 
             for (i = 0; i < approvalList.Count; ++i)
@@ -1241,9 +1227,8 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 if (approvalList[i].overrideCode.Equals(ovrrdeCode))
                 {
                     overrideItemList = approvalList[i].overrideItems;
-                    foreach (OverrideItem el in overrideItemList)
+                    foreach (OverrideItem overrideItem in overrideItemList)
                     {
-                        overrideItem = el;
                         List<ItemData> itemList = getItemDataByMNameQIdRepeat(overrideItem.itemGroupOID.Substring(3), overrideItem.itemOID, -1);
                         for (int j = 0; j < itemList.Count; j++)
                         {
@@ -1323,13 +1308,11 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             List<string> userTypeList = null;
             try
             {
-                User user = new User();
                 ICollection<User> userCollection = userMap.Values;
                 if (userCollection != null && userCollection.Count > 0)
                 {
-                    foreach (User userEntry in userCollection)
+                    foreach (User user in userCollection)
                     {
-                        user = userEntry;
                         userTypeList = user._openUserTypeList;
                         if (userTypeList != null)
                         {
@@ -1380,13 +1363,11 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             List<string> userTypeList = null;
             try
             {
-                User user = new User();
                 ICollection<User> userCollection = userMap.Values;
                 if (userCollection != null && userCollection.Count > 0)
                 {
-                    foreach (User userEntry in userCollection)
+                    foreach (User user in userCollection)
                     {
-                        user = userEntry;
                         userTypeList = user._openUserTypeList;
                         if (userTypeList != null)
                         {

@@ -42,7 +42,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
                 this.transactionType = xNavTemp.GetAttribute("TransactionType", String.Empty);
             }
 
-            this.metaData = clinicalDataUtil.getMetaDataUtil().getForm(oid); ;
+            this.metaData = clinicalDataUtil.getMetaDataUtil().getForm(oid);
 
             this.zLogger = clinicalDataUtil.zLogger;
 

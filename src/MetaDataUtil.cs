@@ -159,7 +159,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
                     foreach (org.CDISC.ODM.ODMcomplexTypeDefinitionItemDef itemDef in metaDataVersion.ItemDef)
                     {
-                        String oid = itemDef.OID;
                         String significantDigits = itemDef.SignificantDigits == "" ? null : itemDef.SignificantDigits;
                         Item item = new Item(itemDef.OID, itemDef.Name, " ", itemDef.DataType.ToString(),
                             " ", itemDef.ExternalQuestion.Dictionary, itemDef.ExternalQuestion.Version,
@@ -497,8 +496,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 
         public string getMetaFilePathWithFileName()
         {
-            string metaFilePath = this.metaDataFilePath;
-            return metaFilePath;
+            return this.metaDataFilePath;
         }
 
         public string getSignificantDigitsByItem(string itemgroupId, string itemOid)

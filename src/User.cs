@@ -347,7 +347,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 					tmpUser.loginName	= GetExtendedValue(xpathProps, navigator, "LoginName");
 					tmpUser.fullName	= GetExtendedValue(xpathProps, navigator, "FullName");
 					tmpUser.displayName	= GetExtendedValue(xpathProps, navigator, "DisplayName");
-					tmpUser.loginName	= GetExtendedValue(xpathProps, navigator, "LoginName");
 					tmpUser.organization = GetExtendedValue(xpathProps, navigator, "Organization");
 					
 					//address attribute(s)
@@ -360,7 +359,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
 				}
 				else
 				{
-					tmpUser = (User) userMap[tmpUser.oid];
+					tmpUser = userMap[tmpUser.oid];
 					tmpUser.openUserTypeList.Add(openUserType);
 					if (ZString.convertNull(tmpUser.openUserType_CSL).Length > 0 )
 					{
