@@ -15,7 +15,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             return itemDataList.Select(itemData => itemData.itemGroupData.oid + "#" + itemData.itemGroupRepeatKey + "=" + itemData.value).ToList();
         }
 
-        // J6
         [Fact]
         public void loadClinicalDataReadsTheMessageAndJoinsItToTheODM()
         {
@@ -61,7 +60,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Contains("Metadata file (E9999_ODM_20260801_meta.xml) not found", errorMsg);
         }
 
-        // J7
         [Fact]
         public void theClinicalDataTreeIsWalkedFromEachLevel()
         {
@@ -106,7 +104,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Null(subjectData.site.oid);
         }
 
-        // J8
         [Fact]
         public void itemDataIsFoundByGroupItemAndRepeatKey()
         {
@@ -134,7 +131,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Single(clinicalDataUtil.getItemDataListByOverrideCode("AGE01", "F.3001234.1"));
         }
 
-        // J9
         [Fact]
         public void headerDataComesFromTheHeaderItemsAndTheTreatingInvestigator()
         {
@@ -149,7 +145,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Contains("name = PATIENT_DOB", headerData.ToString());
         }
 
-        // J10
         [Fact]
         public void standardDemographyIsReadThroughThePublicIdMapping()
         {
@@ -181,7 +176,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal(default(System.DateTime), withoutDob.patientDateOfBirth);
         }
 
-        // J11
         [Fact]
         public void usersAndLocationsAreFoundByOidCtepIdAndType()
         {
@@ -198,7 +192,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal("Registering Site", clinicalDataUtil.getLocation("LOC.MN001").OPENLocationType);
         }
 
-        // J13
         [Fact]
         public void theMessageNamesItsProtocolSubjectAndMetaDataFile()
         {
@@ -209,7 +202,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal("20260801", clinicalDataUtil.getMetaDataOpenVersionDateString());
         }
 
-        // J14
         [Fact]
         public void overrideApprovalsLeadToTheirItemData()
         {
@@ -242,7 +234,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Empty(twoForms.getItemDataListByOverrideCode("ZIP02", "F.3001234.1"));
         }
 
-        // J5
         [Fact]
         public void preRequisitesAreTheMandatoryItemsOfMandatoryItemGroups()
         {
@@ -256,7 +247,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal(new List<string> { "IG.Ancillary_Consent#1=Yes" }, values(clinicalDataUtil.getPreRequisiteItemDataListByStudy("S5678")));
         }
 
-        // J12
         [Fact]
         public void theDataEntryPersonAndLocationComeFromTheAuditRecord()
         {
@@ -265,7 +255,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.True(clinicalDataUtil.isZALVAFENDataEntryPerson());
         }
 
-        // J15
         [Fact]
         public void ancillaryRegistrationsMarkedDoNotProcessAreLeftOut()
         {
@@ -283,7 +272,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Null(clinicalDataUtil.getAncillaryStudies(new OpenRegistration[0]));
         }
 
-        // J16
         [Fact]
         public void theRequestXmlCarriesTheClinicalDataMessageUnescaped()
         {
@@ -297,7 +285,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.StartsWith("<?xml", odmData.openClinicalData);
         }
 
-        // J17
         [Fact]
         public void helpersBuildXmlQuoteXPathAndConvertTimes()
         {

@@ -8,7 +8,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
 {
     public class MetaDataUtilTests
     {
-        // J1
         [Fact]
         public void loadMetaDataReadsTheStudyTree()
         {
@@ -45,7 +44,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Contains("absent.xml\" is not found", errorMsg);
         }
 
-        // J2
         [Fact]
         public void codedValuesAreDecodedThroughTheirCodeList()
         {
@@ -56,7 +54,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             Assert.Equal("Male", metaDataUtil.getTranslatedTextByItemNCodedValue("IG.Standard_Demographics", "ID.2200604", "M"));
         }
 
-        // J3
         [Fact]
         public void metaDataIsQueriedByStudyItemGroupAndItem()
         {
@@ -90,7 +87,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM.Tests
             public void closeSession() { }
         }
 
-        // J4
         [Fact]
         public void persistSavesTheMetaDataThroughTheCallersSession()
         {
