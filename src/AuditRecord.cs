@@ -40,7 +40,6 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
         public override object getValue(ClinicalDataUtil clinicalDataUtil, string validODM, String keyValue, object parent, object child)
         {
             List<AuditRecord> auditRecords = new List<AuditRecord>();
-            AuditRecord auditRecord;
             StringReader stringReader = new StringReader(validODM);
             XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
             String searchGroupNameAuditRecords = "ODM/ClinicalData/SubjectData/AuditRecord";
@@ -48,7 +47,7 @@ namespace com.Jalvato.ZALVAFEN.OPEN.Node.ODM
             XPathNavigator nav = xPathDocument.CreateNavigator();
             XPathNodeIterator xNodeIter =  nav.Select(searchGroupNameAuditRecords);
             while (xNodeIter != null && xNodeIter.MoveNext()){
-                auditRecord = new AuditRecord();
+                AuditRecord auditRecord = new AuditRecord();
                 String refOID = GetExtendedAttribute(prefix, xNodeIter.Current, "UserRef", "UserOID");
                 auditRecord._person = clinicalDataUtil.getUser(refOID);
                 refOID = GetExtendedAttribute(prefix, xNodeIter.Current, "LocationRef", "LocationOID");
